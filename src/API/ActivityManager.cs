@@ -61,7 +61,7 @@ namespace Brarotec.API
         /// <summary>
         /// Any error string other than the three known codes falls back to the "InvalidToken" text.
         /// </summary>
-        string GetErrorMsg(string pError)
+        public string GetErrorMsg(string pError)
         {
             string vMsg = null;
             if (pError == General.ErrorNotRegistered)

@@ -1,0 +1,7 @@
+namespace Brarotec.Interfaces
+{
+    public interface INative
+    {
+        void InitHockeyApp();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Brarotec.Interfaces
+{
+    public interface IPageBase
+    {
+    }
+}
