@@ -137,9 +137,12 @@ namespace Brarotec.API
             await Task.Run(() => {
                 Device.BeginInvokeOnMainThread(async () => {
                     await pPageBase.DisplayAlert(pPageBase.ViewModel.Strings["Warning"], pPageBase.ViewModel.Strings["NotInternetAccess"], pPageBase.ViewModel.Strings["OK"]);
-                    // After the alert, goes back to the root page and shows the main page buttons
-                    // again.
-                    await Application.Current.MainPage.Navigation.PopToRootAsync();
+                    // After the alert, goes back to the root page of a navigation page and shows the
+                    // main page buttons again.
+                    if (Application.Current.MainPage is NavigationPage)
+                    {
+                        await Application.Current.MainPage.Navigation.PopToRootAsync();
+                    }
                     UseMainPageBaseBtn(false);
                 });
             });

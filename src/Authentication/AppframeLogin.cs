@@ -98,7 +98,7 @@ namespace Brarotec.Authentication
 
 			// The handler shares the host's CookieContainer, so cookies from this response are
 			// stored in the host.
-			var client = new HttpClient(
+			using var client = new HttpClient(
 					new HttpClientHandler()
 					{
 						CookieContainer = pHost.GetCookieContainer()
@@ -141,7 +141,7 @@ namespace Brarotec.Authentication
 
 			JsonResults vJson = new JsonResults();
 
-			var client = new HttpClient(
+			using var client = new HttpClient(
 					new HttpClientHandler()
 					{
 						CookieContainer = pHost.GetCookieContainer()
@@ -166,6 +166,10 @@ namespace Brarotec.Authentication
 
 				vJson = JsonConvert.DeserializeObject<JsonResults>(rresult);
 			}).ContinueWith(task => {
+				if (task.IsFaulted)
+				{
+					throw task.Exception.InnerException;
+				}
 				if (vJson != null)
 				{
 					if (vJson.Success && vJson.Error == null)
@@ -214,7 +218,7 @@ namespace Brarotec.Authentication
 
 			JsonResults vJson = new JsonResults();
 
-			var client = new HttpClient(
+			using var client = new HttpClient(
 					new HttpClientHandler()
 					{
 						CookieContainer = pHost.GetCookieContainer()
@@ -240,6 +244,10 @@ namespace Brarotec.Authentication
 
 				vJson = JsonConvert.DeserializeObject<JsonResults>(rresult);
 			}).ContinueWith(task => {
+				if (task.IsFaulted)
+				{
+					throw task.Exception.InnerException;
+				}
 				if (vJson != null)
 				{
 					if (vJson.Success && vJson.Error == null)

@@ -1,7 +1,9 @@
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
 using Brarotec.Activities;
+using Brarotec.AfUserData;
 using Brarotec.API;
 using Brarotec.Authentication.UI;
 
@@ -65,6 +67,16 @@ namespace Brarotec.Tests
 
             await Until(() => vApp.MainPage is WebViewActivity);
             await Until(() => Output.Contains("[Web view] 200 Ola Nordmann"));
+        }
+
+        [Fact]
+        public async Task LoginsPassOnANetworkError()
+        {
+            var vLogin = ((PageBase)Start().MainPage).GetActivityManager().GetAppframeLogin();
+            var vHost = new Host { HostUrl = "http://localhost:1", Login = "+4791234567" };
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => vLogin.LoginMobileAsync(vHost));
+            await Assert.ThrowsAsync<HttpRequestException>(() => vLogin.LoginUnPw(vHost, "anna-pass"));
         }
 
         [Theory]
