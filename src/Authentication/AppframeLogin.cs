@@ -111,10 +111,10 @@ namespace Brarotec.Authentication
 				new MediaTypeWithQualityHeaderValue("application/json"));
 
 			await Task.Run(async () => {
-				var request = await client.GetAsync(General.LoginPartURL);
-				var rresult = await request.Content.ReadAsByteArrayAsync();
+				var response = await client.GetAsync(General.LoginPartURL);
+				var bytes = await response.Content.ReadAsByteArrayAsync();
 
-				string result = System.Text.Encoding.UTF8.GetString(rresult, 0, rresult.Length);
+				string result = System.Text.Encoding.UTF8.GetString(bytes, 0, bytes.Length);
 				// Returns null if the body is empty or the literal null; invalid JSON throws.
 				vJson = JsonConvert.DeserializeObject<JsonLoginOptions>(result);
 				pHost.RefreshCookieCollection();
@@ -159,12 +159,12 @@ namespace Brarotec.Authentication
 			});
 
 			await Task.Run(async () => {
-				var request = await client.PostAsync(General.LoginPartURLMobile, vFormContent);
-				var rresult = await request.Content.ReadAsStringAsync();
+				var response = await client.PostAsync(General.LoginPartURLMobile, vFormContent);
+				var result = await response.Content.ReadAsStringAsync();
 
 				pHost.RefreshCookieCollection();
 
-				vJson = JsonConvert.DeserializeObject<JsonResults>(rresult);
+				vJson = JsonConvert.DeserializeObject<JsonResults>(result);
 			}).ContinueWith(task => {
 				if (task.IsFaulted)
 				{
@@ -237,12 +237,12 @@ namespace Brarotec.Authentication
             });
 
 			await Task.Run(async () => {
-				var request = await client.PostAsync(General.LoginPartURL, vFormContent);
-				var rresult = await request.Content.ReadAsStringAsync();
+				var response = await client.PostAsync(General.LoginPartURL, vFormContent);
+				var result = await response.Content.ReadAsStringAsync();
 
 				pHost.RefreshCookieCollection();
 
-				vJson = JsonConvert.DeserializeObject<JsonResults>(rresult);
+				vJson = JsonConvert.DeserializeObject<JsonResults>(result);
 			}).ContinueWith(task => {
 				if (task.IsFaulted)
 				{
