@@ -71,10 +71,10 @@ namespace Brarotec.API
             var availableLanguages = I18NPortable.I18N.Current.Languages;
             // A device locale of "de-DE" gives TwoLetterISOLanguageName "de", which is matched
             // against the locales that ship with the app.
-            var vf = availableLanguages.Where(x => x.Locale == DefaultLanguage).First();
+            var vDefaultLanguage = availableLanguages.Where(x => x.Locale == DefaultLanguage).First();
             return availableLanguages
                 .Where(x => x.Locale == vCI.TwoLetterISOLanguageName)
-                .DefaultIfEmpty(vf)
+                .DefaultIfEmpty(vDefaultLanguage)
                 .First();
         }
 
@@ -87,8 +87,7 @@ namespace Brarotec.API
                 .SetFallbackLocale(DefaultLanguage)
                 .Init(pAssembly);
 
-            PortableLanguage l = GetCurrentLanguage();
-            I18NPortable.I18N.Current.Language = l;
+            I18NPortable.I18N.Current.Language = GetCurrentLanguage();
         }
 
 
